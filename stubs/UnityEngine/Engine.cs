@@ -17,6 +17,7 @@ namespace UnityEngine
     {
         internal static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
+        internal static readonly List<Object> doomed = new List<Object>();
         internal static int frame;
         internal static string sceneName = string.Empty;
 
@@ -58,7 +59,7 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Runs one frame: Start, FixedUpdate, Update, coroutines, then a scene load that was asked for
+        /// Runs one frame: Start, FixedUpdate, Update, coroutines, destroying, then a scene load that was asked for
         /// </summary>
         public static void Frame()
         {
@@ -79,12 +80,17 @@ namespace UnityEngine
                     Send(behaviour, message);
                 }
             }
-            foreach (Coroutine coroutine in coroutines.ToList().Where(c => c.Ready))
+            for (List<Coroutine> ready; (ready = coroutines.Where(c => c.Ready).ToList()).Count > 0;)
             {
-                coroutine.waitFor = null;
-                coroutine.Step();
+                foreach (Coroutine coroutine in ready.Where(c => c.Ready))
+                {
+                    coroutine.waitFor = null;
+                    coroutine.Step();
+                }
             }
             coroutines.RemoveAll(c => c.done);
+            doomed.ToList().ForEach(Object.DestroyNow);
+            doomed.Clear();
             Input.down.Clear();
             if (pendingScene != null)
             {
@@ -233,7 +239,7 @@ namespace UnityEngine
         {
             string name = pendingScene;
             pendingScene = null;
-            objects.Where(o => o.transform.parent == null).ToList().ForEach(Object.Destroy);
+            objects.Where(o => o.transform.parent == null).ToList().ForEach(Object.DestroyNow);
             objects.Clear();
             coroutines.Clear();
             building = true;

@@ -114,9 +114,17 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Destroys a GameObject with its children, or one component. Null does nothing.
+        /// Destroys a GameObject with its children, or one component, at the end of the frame. Null does nothing.
         /// </summary>
         public static void Destroy(Object obj)
+        {
+            if (obj != null)
+            {
+                Engine.doomed.Add(obj);
+            }
+        }
+
+        internal static void DestroyNow(Object obj)
         {
             if (obj == null)
             {
@@ -370,8 +378,8 @@ namespace UnityEngine
                 done = true;
                 return;
             }
-            wakeFrame = Engine.frame + 1;
             waitFor = routine.Current as Coroutine;
+            wakeFrame = waitFor == null ? Engine.frame + 1 : 0;
             wakeTime = routine.Current is WaitForSeconds wait ? Time.now + wait.seconds : 0;
         }
     }
