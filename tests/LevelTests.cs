@@ -256,17 +256,21 @@ public class LevelTests : Play
     {
         NewGame();
         var pulse = Get<PlayerPulse>("Guard/Pulse");
+        var particles = Get<ParticleSystem>("Guard/Pulse/PulseParticles");
         string fire = ControllerManager.getPlayerFireKey(2);
 
         Press(fire);
+        particles.Stop();
         Engine.Run(pulse.PulseCooldownSeconds / 2);
         Press(fire);
+        Assert.That(particles.isPlaying, Is.False);
         Engine.Run(pulse.PulseCooldownSeconds / 2 + 0.05f);
-        Assert.That(pulse.spotlight.color, Is.EqualTo(pulse.defaultSpotColor));
+        Press(fire);
+        Assert.That(particles.isPlaying);
 
-        Engine.Hit(Get<ParticleSystem>("Guard/Pulse/PulseParticles"), Get<Collider2D>("Robber/BodySprite"));
+        Engine.Hit(particles, Get<Collider2D>("Robber/BodySprite"));
         Engine.Run(1);
-        Engine.Hit(Get<ParticleSystem>("Guard/Pulse/PulseParticles"), Get<Collider2D>("Robber/BodySprite"));
+        Engine.Hit(particles, Get<Collider2D>("Robber/BodySprite"));
         Assert.That(Children<Transform>("Canvas/RobberTags").Select(t => t.GetChild(0).GetComponent<Image>().enabled), Is.EqualTo(new[] { true, false, false }));
     }
 

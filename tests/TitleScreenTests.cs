@@ -73,6 +73,8 @@ public class TitleScreenTests : Play
 
         Click("HowToPlayButton");
         Assert.That(panels.Select(p => p.enabled), Is.EqualTo(new[] { true, false, false }));
+        Click("HowToPlay/FlipButton");
+        Assert.That(panels.Select(p => p.enabled), Is.EqualTo(new[] { false, true, false }));
     }
 
     [Test]

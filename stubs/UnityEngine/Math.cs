@@ -227,10 +227,5 @@ namespace UnityEngine
             t = Math.Clamp(t, 0, 1);
             return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
         }
-
-        public override string ToString()
-        {
-            return "RGBA(" + r + ", " + g + ", " + b + ", " + a + ")";
-        }
     }
 }

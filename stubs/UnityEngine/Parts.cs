@@ -64,9 +64,7 @@ namespace UnityEngine.Rendering
 {
     public enum ShadowCastingMode
     {
-        Off,
         On,
-        TwoSided,
         ShadowsOnly
     }
 }
