@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using NUnit.Framework;
+using SinputSystems;
 using UnityEngine;
 using UnityEngine.Rendering;
 using UnityEngine.UI;
@@ -53,6 +54,25 @@ public class LevelTests : Play
         Engine.Run(1);
         Array.ForEach(keys, Engine.Release);
         Assert.That(body.velocity, Is.EqualTo(stunnedVelocity));
+    }
+
+    [Test]
+    public void JoinedPlayersMoveThroughTheirSinputSlots()
+    {
+        Load("TitleScreen");
+        Press(InputDeviceSlot.gamepad7, "Fire1");
+        Click("NewGameButton");
+        Engine.Frame();
+        Engine.Run(2.5f);
+
+        Engine.Hold(InputDeviceSlot.gamepad7, "Right");
+        Engine.Hold("w");
+        Engine.Frame();
+        Engine.Release(InputDeviceSlot.gamepad7, "Right");
+        Engine.Release("w");
+
+        Assert.That(Get<Rigidbody2D>("Robber").velocity.x, Is.GreaterThan(0));
+        Assert.That(Get<Rigidbody2D>("Guard").velocity.y, Is.GreaterThan(0));
     }
 
     [Test]
