@@ -89,8 +89,9 @@ namespace UnityEngine
                 }
             }
             coroutines.RemoveAll(c => c.done);
-            doomed.ToList().ForEach(Object.DestroyNow);
+            List<Object> destroying = doomed.ToList();
             doomed.Clear();
+            destroying.ForEach(Object.DestroyNow);
             Input.down.Clear();
             if (pendingScene != null)
             {
