@@ -11,6 +11,14 @@ using UnityEngine.UI;
 /// </summary>
 public class LevelTests : Play
 {
+    /// <summary>
+    /// Whether each tag icon's X is shown
+    /// </summary>
+    static bool[] TagMarks()
+    {
+        return Children<Transform>("Canvas/RobberTags").Select(t => t.GetChild(0).GetComponent<Image>().enabled).ToArray();
+    }
+
     [Test]
     public void LevelStartFadesThePlayersInThenSpawnsBagsAndStartsPlay()
     {
@@ -250,11 +258,11 @@ public class LevelTests : Play
         Engine.Run(pulse.PulseCooldownSeconds + 0.05f);
         Assert.That(pulse.spotlight.color, Is.EqualTo(pulse.defaultSpotColor));
 
-        Engine.Touch(Get<Collider2D>("Robber/BagHolder"), Bag("Spawner1").GetComponent<Collider2D>());
+        PickUp(Bag("Spawner1"));
         Engine.Hit(particles, robberCollider);
         Engine.Frame();
         Assert.That(Get<BaggageHandling>("Robber/BagHolder").hasBag(), Is.False);
-        Assert.That(Children<Transform>("Canvas/RobberTags").Select(t => t.GetChild(0).GetComponent<Image>().enabled), Is.EqualTo(new[] { true, false, false }));
+        Assert.That(TagMarks(), Is.EqualTo(new[] { true, false, false }));
         Assert.That(camera.position, Is.Not.EqualTo(cameraStart));
         Engine.Run(0.6f);
         Assert.That(robber.position.x, Is.GreaterThan(100));
@@ -291,7 +299,7 @@ public class LevelTests : Play
         Engine.Hit(particles, Get<Collider2D>("Robber/BodySprite"));
         Engine.Run(1);
         Engine.Hit(particles, Get<Collider2D>("Robber/BodySprite"));
-        Assert.That(Children<Transform>("Canvas/RobberTags").Select(t => t.GetChild(0).GetComponent<Image>().enabled), Is.EqualTo(new[] { true, false, false }));
+        Assert.That(TagMarks(), Is.EqualTo(new[] { true, false, false }));
     }
 
     [Test]
@@ -314,7 +322,7 @@ public class LevelTests : Play
 
         var robber = Get<PlayerControl>("Robber");
         Engine.Run(1);
-        Engine.Touch(Get<Collider2D>("Robber/BagHolder"), Bag("Spawner1").GetComponent<Collider2D>());
+        PickUp(Bag("Spawner1"));
         Assert.That(Get<SpriteRenderer>("Robber/BodySprite").color, Is.EqualTo(Color.clear));
         robber.Stun(2);
         Engine.Run(0.6f);

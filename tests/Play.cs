@@ -72,11 +72,19 @@ public abstract class Play
     }
 
     /// <summary>
-    /// The robber's bag holder touches the bag, then the carried bag touches the drop-off
+    /// The robber's bag holder touches the bag
+    /// </summary>
+    protected static void PickUp(Baggage bag)
+    {
+        Engine.Touch(Get<Collider2D>("Robber/BagHolder"), bag.GetComponent<Collider2D>());
+    }
+
+    /// <summary>
+    /// The robber picks the bag up, then the carried bag touches the drop-off
     /// </summary>
     protected static void Deliver(Baggage bag)
     {
-        Engine.Touch(Get<Collider2D>("Robber/BagHolder"), bag.GetComponent<Collider2D>());
+        PickUp(bag);
         Engine.Touch(bag.GetComponent<Collider2D>(), Get<Collider2D>("Dropoff"));
     }
 

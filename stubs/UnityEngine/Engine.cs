@@ -84,7 +84,6 @@ namespace UnityEngine
             {
                 foreach (Coroutine coroutine in ready.Where(c => c.Ready))
                 {
-                    coroutine.waitFor = null;
                     coroutine.Step();
                 }
             }
