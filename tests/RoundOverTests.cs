@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using NUnit.Framework;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -76,6 +78,26 @@ public class RoundOverTests : Play
         Press("backspace");
         Assert.That(SceneManager.GetActiveScene().name, Does.Match("^Game_[1-5]$").And.Not.EqualTo(level));
         Assert.That(ControllerManager.getPlayerUpKey(1), Is.EqualTo(robberUp));
+    }
+
+    [Test]
+    public void EachMatchPlaysEveryLevelOnce()
+    {
+        for (int match = 0; match < 2; match++)
+        {
+            NewMatch(5);
+            var levels = new List<string>();
+            for (int round = 0; round < 8; round++)
+            {
+                levels.Add(SceneManager.GetActiveScene().name);
+                PlayRound();
+                WaitForDirection();
+                Press("space");
+            }
+            levels.Add(SceneManager.GetActiveScene().name);
+
+            Assert.That(levels.Distinct().Count(), Is.EqualTo(5));
+        }
     }
 
     [Test]

@@ -91,10 +91,6 @@ public class TitleScreenTests : Play
         Assert.That(ControllerManager.Player2, Is.EqualTo(InputDeviceSlot.gamepad2));
         Assert.That(Hints(), Is.EqualTo(new[] { false, true, false, false, true }));
 
-        if (ControllerManager.getPlayerUpKey(1) != "w")
-        {
-            ControllerManager.SwapPlayers();
-        }
         Assert.That(Keys(1), Is.EqualTo(new[] { "w", "a", "s", "d", "space" }));
         Assert.That(Keys(2), Is.EqualTo(new[] { "i", "j", "k", "l", "backspace" }));
         InputDeviceSlot player1 = ControllerManager.Player1;
@@ -102,6 +98,11 @@ public class TitleScreenTests : Play
         Assert.That(Keys(1), Is.EqualTo(new[] { "i", "j", "k", "l", "backspace" }));
         Assert.That(Keys(2), Is.EqualTo(new[] { "w", "a", "s", "d", "space" }));
         Assert.That(ControllerManager.Player2, Is.EqualTo(player1));
+
+        Load("TitleScreen");
+        Assert.That(Keys(1), Is.EqualTo(new[] { "w", "a", "s", "d", "space" }));
+        Press(InputDeviceSlot.gamepad1, "Fire1");
+        Assert.That(ControllerManager.Player1, Is.EqualTo(InputDeviceSlot.gamepad1));
     }
 
     [Test]

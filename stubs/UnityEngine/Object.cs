@@ -340,6 +340,14 @@ namespace UnityEngine
         }
 
         /// <summary>
+        /// Ends one coroutine
+        /// </summary>
+        public void StopCoroutine(Coroutine routine)
+        {
+            routine.done = true;
+        }
+
+        /// <summary>
         /// Ends every coroutine started on this behaviour
         /// </summary>
         public void StopAllCoroutines()

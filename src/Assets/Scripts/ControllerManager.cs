@@ -53,6 +53,9 @@ public class ControllerManager : MonoBehaviour
         audioSource = GetComponent<AudioSource>();
 
         controllersConnected = 0;
+        Player1 = new SinputSystems.InputDeviceSlot();
+        Player2 = new SinputSystems.InputDeviceSlot();
+        sidesSwitched = false;
     }
 
     public static string getPlayerUpKey(int playerNumber)

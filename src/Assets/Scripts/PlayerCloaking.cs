@@ -82,6 +82,7 @@ public class PlayerCloaking : MonoBehaviour
 
     public void RevealImmediatePermanant()
     {
+        StopAllCoroutines();
         playerBody.color = bodyColor;
         StopCloaking = true;
     }
@@ -91,7 +92,7 @@ public class PlayerCloaking : MonoBehaviour
         bool _fireButton = false;
         if(ControllerManager.ControllersConnected())
         {
-            _fireButton = Sinput.GetButtonDown("Fire1", ControllerManager.Player1);
+            _fireButton = Sinput.GetButtonDown("Fire1", playerControl.playerNumber == 1 ? ControllerManager.Player1 : ControllerManager.Player2);
         }
         else
         {

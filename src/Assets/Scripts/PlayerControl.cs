@@ -81,6 +81,8 @@ public class PlayerControl : MonoBehaviour
 
     bool respawning;
 
+    Coroutine stunning;
+
     private void Start()
     {
         startingPosition = transform.position;
@@ -158,8 +160,11 @@ public class PlayerControl : MonoBehaviour
     public void Stun(float stunTime)
     {
         onStunParticleSystem.Play();
-        StopAllCoroutines();
-        StartCoroutine(stun(stunTime));
+        if (stunning != null)
+        {
+            StopCoroutine(stunning);
+        }
+        stunning = StartCoroutine(stun(stunTime));
     }
 
     /// <summary>

@@ -33,7 +33,7 @@ public class PlayerPulse : MonoBehaviour
         bool fire = false;
         if (ControllerManager.ControllersConnected())
         {
-            fire = Sinput.GetButton("Fire1", ControllerManager.Player2);
+            fire = Sinput.GetButton("Fire1", playerNumber == 1 ? ControllerManager.Player1 : ControllerManager.Player2);
         }
         else
         {

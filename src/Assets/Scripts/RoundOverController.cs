@@ -25,7 +25,7 @@ public class RoundOverController : MonoBehaviour
     public static int Player1OverallScore = 0;
     public static int Player2OverallScore = 0;
 
-    private List<int> levelsPlayed = new List<int>();
+    public static List<int> levelsPlayed = new List<int>();
 
     private void Start()
     {

@@ -19,6 +19,7 @@ public class NewGameButton : MonoBehaviour
         RoundOverController.Player1OverallScore = 0;
         RoundOverController.Player2OverallScore = 0;
         RoundOverController.roundNumber = 0;
+        RoundOverController.levelsPlayed.Clear();
         GameGlobals.LevelsPerMatch = LevelsPerMatch;
         GameGlobals.TagsPerRound = TagsPerRound;
         GameGlobals.MaxPointsPerRound = MaxPointsPerRound;
