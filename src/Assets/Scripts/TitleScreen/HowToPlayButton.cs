@@ -8,10 +8,10 @@ public class HowToPlayButton : MonoBehaviour
 
     void OnEnable()
     {
-        GetComponent<Button>().onClick.AddListener(TransitionToLevel1);
+        GetComponent<Button>().onClick.AddListener(ShowHowToPlay);
     }
 
-    void TransitionToLevel1()
+    void ShowHowToPlay()
     {
         howToPlayObjects.SetActive(true);
     }
