@@ -38,7 +38,6 @@ public class BaggageDropoff : MonoBehaviour
         if (other.transform.parent != null && other.transform.parent.GetComponent<BaggageHandling>() != null)
         {
             //Get the player that was carrying the bag and clear it of the bag
-            GameObject player = other.transform.parent.gameObject;
             other.transform.parent.GetComponent<BaggageHandling>().DropBag();
         }
 

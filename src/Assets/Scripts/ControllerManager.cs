@@ -176,8 +176,7 @@ public class ControllerManager : MonoBehaviour
 
     public static void SwapPlayers()
     {
-        SinputSystems.InputDeviceSlot temp = new SinputSystems.InputDeviceSlot();
-        temp = Player1;
+        SinputSystems.InputDeviceSlot temp = Player1;
         Player1 = Player2;
         Player2 = temp;
 

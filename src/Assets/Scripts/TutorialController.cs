@@ -42,8 +42,7 @@ public class TutorialController : MonoBehaviour
         nextButton.onClick.AddListener(GoToNextState);
         if (ControllerManager.ControllersConnected())
         {
-            var screenSize = new Vector2(250, 100);
-            nextButton.GetComponent<RectTransform>().sizeDelta = screenSize;
+            nextButton.GetComponent<RectTransform>().sizeDelta = new Vector2(250, 100);
             nextButton.GetComponentInChildren<TextMeshProUGUI>().text = "Press B For Next";
         }
     }
