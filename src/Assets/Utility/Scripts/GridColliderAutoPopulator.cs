@@ -34,10 +34,10 @@ public class GridColliderAutoPopulator : MonoBehaviour
 
         foreach(var pos in obstaclePositions)
         {
-            var pos2 = grid.CellToWorld(pos);
-            pos2 += (grid.cellSize /2);
-            pos2.z = -1;
-            var blocker = Instantiate(SquareShadowBlockerPrefab, pos2, Quaternion.identity);
+            var worldPosition = grid.CellToWorld(pos);
+            worldPosition += (grid.cellSize /2);
+            worldPosition.z = -1;
+            var blocker = Instantiate(SquareShadowBlockerPrefab, worldPosition, Quaternion.identity);
             blocker.transform.parent = shadowcasterParent.transform;
         }
     }
