@@ -7,7 +7,7 @@ using UnityEngine.Rendering;
 using UnityEngine.UI;
 
 /// <summary>
-/// Jobs 5 to 12 and 15: a level's start, moving, the cloak, bags, the drop-off, the pulse, stuns and the level's dressing
+/// A level's start, moving, the cloak, bags, the drop-off, the pulse, stuns and the level's dressing
 /// </summary>
 public class LevelTests : Play
 {

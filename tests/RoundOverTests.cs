@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 
 /// <summary>
-/// Job 13: the round-over screen, the side switch and the next level
+/// The round-over screen, the side switch and the next level
 /// </summary>
 public class RoundOverTests : Play
 {

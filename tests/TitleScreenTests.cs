@@ -6,7 +6,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 /// <summary>
-/// Jobs 1 to 4: new game, how to play, controllers and keys, player names
+/// The title screen: new game, how to play, controllers and keys, player names
 /// </summary>
 public class TitleScreenTests : Play
 {

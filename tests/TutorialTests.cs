@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 
 /// <summary>
-/// Job 14: the tutorial
+/// The tutorial
 /// </summary>
 public class TutorialTests : Play
 {
